@@ -193,7 +193,7 @@ protected void updateTimes(){
     float t = (float)lastTime.ElapsedTicks / (float)Stopwatch.Frequency * 1000f;
     updateTime += t;
     if (t != 0)
-        fps2 = 1000f/t;
+        fps = fps2 = 1000f/t;
     if (updateTime > 25f)
     {
         // The slot wraps, so after 1000 samples the oldest is overwritten and the plot no longer
@@ -571,6 +571,7 @@ protected void updateTimes(){
             }
             if (args.KeyCode == Keys.F1) {
                 toggleFullscreen();
+                return;
             }
 	    KeyBoard.KeyPressed((char)key);
         }
@@ -643,7 +644,7 @@ protected void updateTimes(){
             glc.MouseDown += new System.Windows.Forms.MouseEventHandler (onmousedown);
             glc.MouseMove += new System.Windows.Forms.MouseEventHandler (onmousemove);
 
-            form.Resize += new System.EventHandler (onresize);
+            glc.Resize += new System.EventHandler (onresize);
 
 	    // because we create the context here
 	    glc.InitializeContexts();
