@@ -55,10 +55,10 @@ namespace Talnetec.Video.Tests {
             return seen;
         }
 
-        static VideoWin32.DEVMODE DisplayMode () {
+        static int[] DisplaySize () {
             VideoWin32.DEVMODE mode = new VideoWin32.DEVMODE ();
             VideoWin32.EnumDisplaySettings (null,VideoWin32.ENUM_CURRENT_SETTINGS,ref mode);
-            return mode;
+            return new int[] { mode.dmPelsWidth, mode.dmPelsHeight };
         }
 
         [Fact]
@@ -89,13 +89,13 @@ namespace Talnetec.Video.Tests {
         [Fact]
         public void FullScreenSwitchesTheDisplayModeToTheWindowAndBack () {
             Run ((video, form, glc) => {
-                VideoWin32.DEVMODE desktop = DisplayMode ();
+                int[] desktop = DisplaySize ();
                 video.FullScreen = true;
-                Assert.Equal (new int[] { 320, 240 },new int[] { DisplayMode ().dmPelsWidth, DisplayMode ().dmPelsHeight });
+                Assert.Equal (new int[] { 320, 240 },DisplaySize ());
                 Assert.Equal (FormBorderStyle.None,form.FormBorderStyle);
                 Assert.Equal (new Point (0,0),form.Location);
                 video.FullScreen = false;
-                Assert.Equal (new int[] { desktop.dmPelsWidth, desktop.dmPelsHeight },new int[] { DisplayMode ().dmPelsWidth, DisplayMode ().dmPelsHeight });
+                Assert.Equal (desktop,DisplaySize ());
                 Assert.Equal (FormBorderStyle.Sizable,form.FormBorderStyle);
             });
         }
