@@ -23,11 +23,11 @@ namespace Talnetec.Video {
             }
         }
         /// <summary>
-        /// Raises KeyDown with a null sender. The delegate is not null-checked, so a key press with
-        /// no subscriber throws.
+        /// Raises KeyDown with a null sender; with no subscriber the key is dropped.
         /// </summary>
         public static void KeyPressed (char k) {
-            KeyDownEvents (null,new KeyEventArgs (k));
+            if (KeyDownEvents != null)
+                KeyDownEvents (null,new KeyEventArgs (k));
         }
     }
 }

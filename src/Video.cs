@@ -577,11 +577,13 @@ protected void updateTimes(){
         }
 
         /// <summary>
-        /// Uses the control size rather than the form size and bypasses ResizeEvent, so the stored
-        /// Width and Height are not updated.
+        /// Uses the control size rather than the form size and stores it as Width and Height
+        /// without going through ResizeEvent.
         /// </summary>
         void onresize (object obj,EventArgs args) {
-            Resize (null,glc.Width,glc.Height);
+            width = glc.Width;
+            height = glc.Height;
+            Resize (null,width,height);
         }
 
         void onmouseup (object obj,System.Windows.Forms.MouseEventArgs args) {

@@ -91,7 +91,7 @@ namespace Talnetec.Video.Tests {
             Run ((video, form, glc) => {
                 int[] desktop = DisplaySize ();
                 video.FullScreen = true;
-                Assert.Equal (new int[] { 320, 240 },DisplaySize ());
+                Assert.Equal (new int[] { glc.Width, glc.Height },DisplaySize ());
                 Assert.Equal (FormBorderStyle.None,form.FormBorderStyle);
                 Assert.Equal (new Point (0,0),form.Location);
                 video.FullScreen = false;
@@ -107,6 +107,16 @@ namespace Talnetec.Video.Tests {
                 Assert.False (video.Quit);
                 TypeKeys (video,glc,Keys.Escape);
                 Assert.True (video.Quit);
+
+                // With no subscriber the key is dropped.
+                FieldInfo subscribers = typeof (KeyBoard).GetField ("KeyDownEvents",BindingFlags.Static | BindingFlags.NonPublic);
+                object saved = subscribers.GetValue (null);
+                subscribers.SetValue (null,null);
+                try {
+                    Raise (video,glc,"OnKeyDown",new KeyEventArgs (Keys.B));
+                } finally {
+                    subscribers.SetValue (null,saved);
+                }
             });
         }
 
@@ -121,18 +131,25 @@ namespace Talnetec.Video.Tests {
         }
 
         [Fact]
-        public void MouseButtonsArriveAsTheirBitmask () {
+        public void MouseButtonsArriveAsTheirBitmaskAndMovesCountYUpInTheResizedWindow () {
             Run ((video, form, glc) => {
-                List<int> seen = new List<int> ();
-                Mouse.MouseButtonEventHandler handler = (s, e) => seen.Add (e.Buttons);
+                List<string> seen = new List<string> ();
+                Mouse.MouseButtonEventHandler handler = (s, e) => seen.Add ("button " + e.Buttons);
+                Mouse.MouseMovementEventHandler moves = (s, e) => seen.Add ("move " + e.X + "," + e.Y);
                 Mouse.MouseButton += handler;
+                Mouse.MouseMovement += moves;
                 try {
                     foreach (MouseButtons button in new MouseButtons[] { MouseButtons.Left, MouseButtons.Middle, MouseButtons.Right })
                         Raise (video,glc,"OnMouseDown",new MouseEventArgs (button,1,5,5,0));
+                    form.ClientSize = new Size (200,100);
+                    video.Display ();
+                    Raise (video,glc,"OnMouseMove",new MouseEventArgs (MouseButtons.None,0,5,10,0));
                 } finally {
                     Mouse.MouseButton -= handler;
+                    Mouse.MouseMovement -= moves;
                 }
-                Assert.Equal (new int[] { 1, 2, 4 },seen);
+                Assert.Equal (new string[] { "button 1", "button 2", "button 4", "move 5," + (glc.Height - 10) },seen);
+                Assert.Equal (new int[] { glc.Width, glc.Height },new int[] { video.Width, video.Height });
             });
         }
     }
