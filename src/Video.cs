@@ -278,7 +278,7 @@ protected void updateTimes(){
             // Only one queued error is read per call, so several pending errors are reported
             // across successive frames.
             int error = Gl.glGetError ();
-            if (error != 0) {
+            if (error != Gl.GL_NO_ERROR) {
               Console.WriteLine ("---------------------");
               Console.WriteLine ("OPENGL STATE ERROR");
               if(GlErrors.ContainsKey(error ))
@@ -344,7 +344,7 @@ protected void updateTimes(){
 
             Sdl.SDL_SetVideoMode (Width,Height,0,flags );
 
-            Sdl.SDL_ShowCursor (0);
+            Sdl.SDL_ShowCursor (Sdl.SDL_DISABLE);
             base.Init();
         }
         protected override void setTitle (String title) {
@@ -364,7 +364,7 @@ protected void updateTimes(){
             Sdl.SDL_GL_SetAttribute (Sdl.SDL_GL_ALPHA_SIZE, 8);
             Sdl.SDL_SetVideoMode (width,height,0,flags );
 
-            Sdl.SDL_ShowCursor (0);
+            Sdl.SDL_ShowCursor (Sdl.SDL_DISABLE);
 
             base.Resize (this,width,height);
         }
@@ -395,9 +395,7 @@ protected void updateTimes(){
                         ResizeEventWrapper (null, sEvent.resize.w, sEvent.resize.h);
                         break;
                     case Sdl.SDL_KEYDOWN:
-                        // Compares an SDL keysym with the Windows Forms Escape code; this relies
-                        // on both numbering Escape as 27.
-                        if (sEvent.key.keysym.sym == (int)Keys.Escape) {
+                        if (sEvent.key.keysym.sym == Sdl.SDLK_ESCAPE) {
                             Quit = true;
                         }
                         Talnetec.Video.KeyBoard.KeyPressed((char)sEvent.key.keysym.sym);
@@ -505,8 +503,8 @@ protected void updateTimes(){
             devmode = new DEVMODE();
 
             // Fills the fixed strings to full length before SizeOf measures the struct.
-            devmode.dmDeviceName = new String (new char[32]);
-            devmode.dmFormName = new String (new char[32]);
+            devmode.dmDeviceName = new String (new char[DEVMODE.CCHDEVICENAME]);
+            devmode.dmFormName = new String (new char[DEVMODE.CCHFORMNAME]);
             devmode.dmSize = (short)Marshal.SizeOf (devmode);
 
             // Records the desktop mode at startup so leaving fullscreen can restore it.
@@ -561,8 +559,8 @@ protected void updateTimes(){
 
             // Windows Forms reports letters as uppercase codes 65 to 90. Adding 32 gives lowercase
             // when Shift is up, so the 'p' graph toggle works.
-            if (!args.Shift && args.KeyValue >= 65 &&
-                    args.KeyValue <= 90) {
+            if (!args.Shift && args.KeyCode >= Keys.A &&
+                    args.KeyCode <= Keys.Z) {
                 key += 32;
             }
 
