@@ -177,8 +177,8 @@ namespace Talnetec.Video {
         /// </summary>
         virtual public void Init () {
             foreach (string line in ExtensionsToInit) {
-                if (Tao.OpenGl.GlExtensionLoader.IsExtensionSupported(line)) {
-                    Tao.OpenGl.GlExtensionLoader.LoadExtension (null,line,false);
+                if (GlExtensionLoader.IsExtensionSupported(line)) {
+                    GlExtensionLoader.LoadExtension (null,line,false);
                 }else {
                     throw new Exception ("OpenGL extension not supported: " + line);
                 }
@@ -190,7 +190,7 @@ namespace Talnetec.Video {
 /// high frame rates.
 /// </summary>
 protected void updateTimes(){
-    float t = (float)lastTime.ElapsedTicks / (float)Stopwatch.Frequency * 1000f;
+    float t = (float)lastTime.ElapsedTicks / Stopwatch.Frequency * 1000f;
     updateTime += t;
     if (t != 0)
         fps = fps2 = 1000f/t;
@@ -212,7 +212,7 @@ protected void updateTimes(){
         }
 
         protected bool showFpsGraph;
-    	public void KeyDownEventHandler(object sender, Talnetec.Video.KeyBoard.KeyEventArgs kea)
+    	public void KeyDownEventHandler(object sender, KeyBoard.KeyEventArgs kea)
     	{
 	  if( kea.Key == 'p' )
 	  {
@@ -237,7 +237,7 @@ protected void updateTimes(){
 
     // The scale is fixed at 200 fps across 10 units of height, so an fps of 100 plots at y = 5 and
     // values above 200 leave the grid.
-    double eps = 200.0F;
+    double eps = 200.0;
             Gl.glBegin (Gl.GL_LINES);
             // Draws 21 grid lines at steps of 0.5 units (10 fps each); every tenth line, at 0, 100
             // and 200 fps, is brighter.
@@ -259,8 +259,7 @@ protected void updateTimes(){
 
             Gl.glColor3d (0.3,0.3,1.0);
             foreach (float f in times) {
-                double c = ((double)f);
-                double y = 10*(c/eps);
+                double y = 10*(f/eps);
                 Gl.glVertex3d(offx,y,0);
                 offx += dx;
             }
@@ -398,19 +397,19 @@ protected void updateTimes(){
                         if (sEvent.key.keysym.sym == Sdl.SDLK_ESCAPE) {
                             Quit = true;
                         }
-                        Talnetec.Video.KeyBoard.KeyPressed((char)sEvent.key.keysym.sym);
+                        KeyBoard.KeyPressed((char)sEvent.key.keysym.sym);
                         break;
                     case Sdl.SDL_MOUSEMOTION:
                         // Y is flipped to count from the bottom, matching GL's window coordinates.
                         // The relative motion is passed through unflipped.
-                        Talnetec.Video.Mouse.MouseMovementEvent(this, new Talnetec.Video.Mouse.MouseMovementEventArgs((float) sEvent.motion.x, (float)Height - (float)sEvent.motion.y, (float) sEvent.motion.xrel, (float) sEvent.motion.yrel));
+                        Mouse.MouseMovementEvent(this, new Mouse.MouseMovementEventArgs(sEvent.motion.x, Height - sEvent.motion.y, sEvent.motion.xrel, sEvent.motion.yrel));
                         break;
                     case Sdl.SDL_MOUSEBUTTONDOWN:
                         // SDL presses are reported without button identity: -1 for down, 1 for up.
-                        Talnetec.Video.Mouse.MouseButtonEvent(this, new Talnetec.Video.Mouse.MouseButtonEventArgs(-1));
+                        Mouse.MouseButtonEvent(this, new Mouse.MouseButtonEventArgs(-1));
                         break;
                     case Sdl.SDL_MOUSEBUTTONUP:
-                        Talnetec.Video.Mouse.MouseButtonEvent(this, new Talnetec.Video.Mouse.MouseButtonEventArgs(1));
+                        Mouse.MouseButtonEvent(this, new Mouse.MouseButtonEventArgs(1));
                         break;
                 }
 
@@ -611,8 +610,7 @@ protected void updateTimes(){
        void onmousemove (object obj,MouseEventArgs args) {
             // The deltas are previous position minus current, the reverse sign of SDL's xrel and
             // yrel. The first move is measured from (0,0).
-            Mouse.MouseMovementEventArgs _args = new Mouse.MouseMovementEventArgs((float)args.X,(float)Height - (float)args.Y,(float)(lastx - args.X),(float)(lasty - args.Y));
-            Mouse.MouseMovementEvent(this, _args);
+            Mouse.MouseMovementEvent(this, new Mouse.MouseMovementEventArgs(args.X,Height - args.Y,lastx - args.X,lasty - args.Y));
             lastx = args.X;
             lasty = args.Y;
        }
