@@ -43,8 +43,8 @@ namespace Talnetec.Video {
             /// Callers pass a bitmask (1 left, 2 middle, 4 right) or, from the SDL path, -1 for any
             /// press and 1 for any release.
             /// </summary>
-            public MouseButtonEventArgs (int c) {
-                Buttons = c;
+            public MouseButtonEventArgs (int buttons) {
+                Buttons = buttons;
             }
             public override string ToString(){
               return "(buttons = "+Buttons+")";

@@ -130,7 +130,6 @@ namespace Talnetec.Video {
         public int Counter = 10;
         float[] times = new float[samplereso];
         int timeUpdateNr;
-        float fps2 = -1;
 
         Stopwatch lastTime = Stopwatch.StartNew ();
 
@@ -176,16 +175,16 @@ namespace Talnetec.Video {
         /// exception, and the ones loaded before it stay loaded.
         /// </summary>
         virtual public void Init () {
-            foreach (string line in ExtensionsToInit) {
-                if (GlExtensionLoader.IsExtensionSupported(line)) {
-                    GlExtensionLoader.LoadExtension (null,line,false);
+            foreach (string extension in ExtensionsToInit) {
+                if (GlExtensionLoader.IsExtensionSupported(extension)) {
+                    GlExtensionLoader.LoadExtension (null,extension,false);
                 }else {
-                    throw new Exception ("OpenGL extension not supported: " + line);
+                    throw new Exception ("OpenGL extension not supported: " + extension);
                 }
             }
         }
 /// <summary>
-/// Call once per frame. t is the milliseconds since the last call; a 20 ms frame gives fps2 = 50. A
+/// Call once per frame. t is the milliseconds since the last call; a 20 ms frame gives fps = 50. A
 /// sample is stored only after more than 25 ms have accumulated, so the graph is not flooded at
 /// high frame rates.
 /// </summary>
@@ -193,12 +192,12 @@ protected void updateTimes(){
     float t = (float)lastTime.ElapsedTicks / Stopwatch.Frequency * 1000f;
     updateTime += t;
     if (t != 0)
-        fps = fps2 = 1000f/t;
+        fps = 1000f/t;
     if (updateTime > 25f)
     {
         // The slot wraps, so after 1000 samples the oldest is overwritten and the plot no longer
         // reads in time order.
-        times[timeUpdateNr % samplereso] = fps2;
+        times[timeUpdateNr % samplereso] = fps;
         timeUpdateNr ++;
         updateTime = 0;
     }
@@ -237,12 +236,12 @@ protected void updateTimes(){
 
     // The scale is fixed at 200 fps across 10 units of height, so an fps of 100 plots at y = 5 and
     // values above 200 leave the grid.
-    double eps = 200.0;
+    double maxFps = 200.0;
             Gl.glBegin (Gl.GL_LINES);
             // Draws 21 grid lines at steps of 0.5 units (10 fps each); every tenth line, at 0, 100
             // and 200 fps, is brighter.
             for (int j = 0; j < 21; ++j) {
-                double line = 100*(j/eps);
+                double line = 100*(j/maxFps);
                 if( j % 10 == 0 )
                   Gl.glColor3d (0.5f,0.5f,0.5f);
                 else
@@ -259,7 +258,7 @@ protected void updateTimes(){
 
             Gl.glColor3d (0.3,0.3,1.0);
             foreach (float f in times) {
-                double y = 10*(f/eps);
+                double y = 10*(f/maxFps);
                 Gl.glVertex3d(offx,y,0);
                 offx += dx;
             }
