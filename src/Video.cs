@@ -306,10 +306,6 @@ protected void updateTimes(){
             );
         }
         virtual protected void setFullscreen () {
-            if (FullScreen) {
-              Console.WriteLine ("toggle fullscreen not supported");
-              return;
-                        }
             Console.WriteLine ("toggle fullscreen not supported");
         }
         public override string ToString () {
